@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
-using VacuumShaders.CurvedWorld;
 using System.Linq;
 
 [RequireComponent(typeof(GameController))]

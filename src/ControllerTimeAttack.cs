@@ -111,7 +111,7 @@ public class ControllerTimeAttack : MonoBehaviour {
 	}
 
 	void Update() {
-		if(GameController.data.gameState == GameController.GameState.Game) {
+		if(GameController.data.gameState == GameController.State.InGame) {
 			// Drains the clock so a full bar at gameSpeed 1 empties in 20 seconds;
 			// Image.fillAmount is clamped to 0..1, so the exact zero test below can be met.
 			timeProgress.fillAmount -= gameSpeed * Time.deltaTime / 20;

@@ -387,11 +387,10 @@ public class Shooter : MonoBehaviour
 
         if (RTM && active)
         {
-            // The message format is "shoot;x;y;". x and y use the current culture's float
-            // formatting.
+            // The message format is "shoot;x;y;". x and y use the invariant culture, as Network reads them.
             string msg = "shoot;";
-            msg += ThrowForce.x.ToString() + ";";
-            msg += ThrowForce.y.ToString() + ";";
+            msg += ThrowForce.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";";
+            msg += ThrowForce.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";";
             Network.net.SendReliableMessage(msg);
         }
     }

@@ -59,8 +59,8 @@ public class SoundController : MonoBehaviour
         if (GetComponent<AudioSource>() != null)
             GetComponent<AudioSource>().volume = IO.data.music_volume;
 
-        // soundSource_3 is not initialised here. It only gets the volume once the slider changes.
-        soundVolumeSlider.value = soundSource_2.volume = soundSource_1.volume = IO.data.sound_volume;
+        // All three effect sources take the saved volume.
+        soundVolumeSlider.value = soundSource_3.volume = soundSource_2.volume = soundSource_1.volume = IO.data.sound_volume;
     }
 
     void Update()

@@ -1,0 +1,1 @@
+com.example.archery;Thank you for playing!;http://promo-server.example/banner.png</br>com.example.brokenrecord;too few fields</br>com.example.otherapp1;Try our puzzle game: a hundred levels to solve!;http://promo-server.example/banner.png</br>com.example.otherapp2;Try our racing game: beat the clock on every track!;http://promo-server.example/banner.png</br>
