@@ -824,7 +824,7 @@ public class ControllerArcade : MonoBehaviour
 	public void EnableRewardPLayButton()
 	{
 		RewardPlayAdButton.interactable = true;
-		RewardPlayAdButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Watch Ad";
+		RewardPlayAdButton.gameObject.GetComponentInChildren<TextMeshProUGUI>(true).text = "Watch Ad";
 		RewardIndicator.transform.DOKill(true);
 		RewardIndicator.transform.localRotation = Quaternion.identity;
 		RewardIndicator.sprite = rewardReady;
@@ -844,7 +844,7 @@ public class ControllerArcade : MonoBehaviour
 	public void RewardClosed()
 	{
 		RewardPlayAdButton.interactable = false;
-		RewardPlayAdButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Loading...";
+		RewardPlayAdButton.gameObject.GetComponentInChildren<TextMeshProUGUI>(true).text = "Loading...";
 		Service.native.LoadRewardedVideoAd();
 		RewardIndicator.sprite = rewardLoading;
 		RewardIndicator.transform.DOKill(true);

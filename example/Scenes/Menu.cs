@@ -8,6 +8,9 @@ public static class MenuScene {
 	public static void Build() {
 		var c = Common.Build();
 		var ui = c.canvas;
+		// the sign-in buttons' texts are the first live texts, so `print TextMeshProUGUI.text` shows the language
+		foreach (var t in ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true))
+			if (t.text == "Sign in" || t.text == "Sign out") RuText(t, t.text == "Sign in" ? "Войти" : "Выйти");
 
 		// menu buttons (their handlers are reached with `call MenuController.StartGame Arcade` etc.)
 		var buttons = UI("ModeButtons", ui);

@@ -3,17 +3,19 @@ using UnityEngine;
 using static Scenes;
 
 public static class Range {
-	public const int RingLayer = 8;
+	public const int RingLayer = 8, ArrowLayer = 9;
 	// the demo's bow spot is (30, 5, 0) and it shoots toward -x (Interactive); its arrows cross x = 0 at y 6.3 to 8.6
 	public static readonly Vector3 TargetPos = new Vector3(0f, 7.45f, 0f);
 
 	// Arrow, Rigidbody, AudioSource, Renderer on the root; child 0 "Body" holds the tip (child 0, whose child 0 holds
 	// the tip's BoxCollider), the shaft (child 1) and the nock (child 2). The arrow points along its local +z.
+	// The tip is on the arrows' layer, which the project's collision matrix keeps from touching itself.
 	public static GameObject ArrowPrefab(string name = "Arrow") {
+		Physics.IgnoreLayerCollision(ArrowLayer, ArrowLayer);
 		var a = Obj(name);
 		var body = Obj("Body", a);
 		var tip = Obj("Tip", body, new Vector3(0f, 0f, 0.5f));
-		Box("TipCollider", tip, Vector3.zero, new Vector3(0.04f, 0.04f, 0.12f));
+		Box("TipCollider", tip, Vector3.zero, new Vector3(0.04f, 0.04f, 0.12f), null, ArrowLayer);
 		Obj("Shaft", body);
 		Obj("Nock", body, new Vector3(0f, 0f, -0.5f));
 		var rb = a.AddComponent<Rigidbody>();

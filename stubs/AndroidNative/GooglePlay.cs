@@ -69,18 +69,18 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection> {
 		};
 	}
 
-	// Host: the player will close the next sign-in.
+	// Host: the player closes the next sign-in to answer (one already asked for, as at launch, or the next one).
 	public static void CancelNextSignIn() {
 		cancelNext = true;
 		Engine.Log("[GooglePlay] CancelNextSignIn");
 	}
 
 	public void Connect() {
-		bool cancel = cancelNext;
-		cancelNext = false;
-		Engine.Log("[GooglePlay] Connect" + (cancel ? " canceled" : ""));
+		Engine.Log("[GooglePlay] Connect");
 		NativeQueue.Later(() => {
-			if (cancel) {
+			if (cancelNext) {
+				cancelNext = false;
+				Engine.Log("[GooglePlay] sign-in canceled");
 				ActionConnectionResultReceived?.Invoke(new GooglePlayConnectionResult { code = GP_ConnectionResultCode.CANCELED });
 			} else if (State != GPConnectionState.STATE_CONNECTED) {
 				State = GPConnectionState.STATE_CONNECTED;

@@ -61,12 +61,14 @@ public class GooglePlayRTM : Singleton<GooglePlayRTM> {
 	}
 
 	public GP_RTM_Room currentRoom = new GP_RTM_Room();
-	int token;
+	int token, changes;
 	bool leaving;
 
-	// Sets the room now; the update arrives on the next frame (or now, for a host call).
+	// Sets the room on the next frame (or now, for a host call); a change made since supersedes it.
 	void SetRoom(GP_RTM_RoomStatus status, List<GP_Participant> people, bool now) {
+		int n = ++changes;
 		Action a = () => {
+			if (n != changes) return;
 			currentRoom.status = status;
 			if (people != null) currentRoom.participants = people;
 			ActionRoomUpdated?.Invoke(currentRoom);

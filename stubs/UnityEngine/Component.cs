@@ -14,10 +14,6 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public void BroadcastMessage(string methodName) => go.BroadcastMessage(methodName);
-
-		// engine hooks for the other stand-ins
-		internal virtual void OnAttach() { }          // after gameObject is set (AddComponent, Instantiate, new GameObject)
-		internal virtual void OnDestroyInternal() { } // when the component or its object is destroyed
 	}
 
 	public class Behaviour : Component {

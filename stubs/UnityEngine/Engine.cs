@@ -27,8 +27,7 @@ namespace UnityEngine {
 		static AsyncOperation pendingOp;
 		static bool quitSent;
 
-		// for the other stand-ins: snapshots of the live objects and components, in creation order
-		internal static GameObject[] AllObjects => objects.ToArray();
+		// for the other stand-ins: a snapshot of the live components, in creation order
 		internal static List<T> Components<T>() {
 			var l = new List<T>();
 			foreach (Component c in components) if (c is T t && !c.destroyed) l.Add(t);
@@ -254,7 +253,6 @@ namespace UnityEngine {
 				if (m.awoken) Call(m, "OnDestroy");
 				StopCoroutines(m);
 			}
-			try { c.OnDestroyInternal(); } catch (Exception e) { LogException(e); }
 			c.destroyed = true;
 			RemoveLive(c);
 		}

@@ -39,7 +39,6 @@ namespace UnityEngine {
 			c.go = this;
 			components.Add(c);
 			if (!prefab) Engine.AddLive(c);
-			c.OnAttach();
 		}
 		internal RectTransform UseRectTransform() {
 			if (tr is RectTransform r) return r;

@@ -78,6 +78,13 @@ namespace UnityEngine {
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 		static Physics() { Engine.ResetHook += () => touching.Clear(); }
 
+		// the layer collision matrix of the project's settings (set by the host): pairs of layers that never touch
+		static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+			var k = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+			if (ignore) ignored.Add(k); else ignored.Remove(k);
+		}
+
 		internal struct Box {
 			internal Vector3 center, half;
 			internal Vector3[] axis;
@@ -161,6 +168,8 @@ namespace UnityEngine {
 					for (int j = i + 1; j < cols.Count; j++) {
 						Rigidbody bi = bodyOf[cols[i]], bj = bodyOf[cols[j]];
 						if (bi == null && bj == null || bi == bj) continue;
+						int li = cols[i].gameObject.layer, lj = cols[j].gameObject.layer;
+						if (ignored.Contains((Math.Min(li, lj), Math.Max(li, lj)))) continue;
 						if (k > 1 && !Moving(motions, bi) && !Moving(motions, bj)) continue;
 						if (!cols[i].Live || !cols[j].Live) continue;
 						var pair = (cols[i], cols[j]);
