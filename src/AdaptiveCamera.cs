@@ -79,12 +79,12 @@ public class AdaptiveCamera : MonoBehaviour {
 	void Frame (Vector3 point) {
 		Vector3 targetPos = target.transform.position;
 		Vector3 center = (point + targetPos) / 2f;
-		float halfWidth = Mathf.Abs(point.x - targetPos.x) / 2f + margin;
-		float halfHeight = Mathf.Abs(point.y - targetPos.y) / 2f + margin;
+		Quaternion rotation = Quaternion.Euler(angled ? angledView : sideView);
+		// half the span in the view's axes; the nearer end (by its depth h.z) must fit too
+		Vector3 h = Quaternion.Inverse(rotation) * (point - targetPos) / 2f;
 		float tan = Mathf.Tan(normalFieldOfView / 2f * Mathf.Deg2Rad);
 		float aspect = (float)Screen.width / Screen.height;
-		float distance = Mathf.Max(halfHeight / tan, halfWidth / (tan * aspect));
-		Quaternion rotation = Quaternion.Euler(angled ? angledView : sideView);
+		float distance = Mathf.Max((Mathf.Abs(h.y) + margin) / tan, (Mathf.Abs(h.x) + margin) / (tan * aspect)) + Mathf.Abs(h.z);
 
 		transform.DOKill();
 		cam.DOKill();

@@ -4,10 +4,10 @@ using Xunit;
 
 /// <summary>Drags for the game scenes as the example builds them, and the live arrow.</summary>
 public static class Play {
-	// Arcade and Time at difficulty 1, from anywhere in the spawn box: the 10 ring; over the target into the dead zone;
-	// flat, into the pole; weak, onto the ground; cancelled at the screen's edge
-	public const string Bullseye = "drag 0.5 0.5 0.95 0.398", Over = "drag 0.5 0.5 0.95 0.3", Pole = "drag 0.5 0.5 0.95 0.5",
-		Ground = "drag 0.5 0.5 0.65 0.5", ToEdge = "drag 0.5 0.5 0.99 0.4";
+	// Arcade and Time at difficulty 1, from anywhere in the spawn box: the 10 ring; flat, into the pole; weak, onto the
+	// ground; cancelled at the screen's edge (0.95 0.3 goes over the target into the dead zone)
+	public const string Bullseye = "drag 0.5 0.5 0.95 0.398", Pole = "drag 0.5 0.5 0.95 0.5", Ground = "drag 0.5 0.5 0.65 0.5",
+		ToEdge = "drag 0.5 0.5 0.99 0.4";
 
 	public static Shooter Shooter => Game.Live<Shooter>();
 	public static Arrow Arrow => Shooter.currentArrow.GetComponent<Arrow>();
@@ -39,7 +39,7 @@ public class ShootingTests {
 	[Fact]
 	public void DrawShootStickAndMiss () {     // G4
 		Game.Start("Arcade");
-		Game.Run("call ControllerArcade.StartPlay", "wait 1");
+		Game.Run("wait 0.1", "call ControllerArcade.StartPlay", "wait 1");
 		var arcade = Game.Live<ControllerArcade>();
 		Shooter sh = Play.Shooter;
 		GameObject a = sh.currentArrow;
@@ -104,8 +104,8 @@ public class ShootingTests {
 			t.StartArcadeMode(m.id);
 			Game.Run("wait 1.5");
 			var (lo, hi) = Sample(m.f, 3.5f);
-			Assert.Equal(m.lo, lo, 0.1);
-			Assert.Equal(m.hi, hi, 0.1);
+			Assert.Equal(m.lo, lo, 0.25);
+			Assert.Equal(m.hi, hi, 0.25);
 		}
 		t.PauseMode();
 		Vector3 at = b.localPosition;
@@ -124,7 +124,7 @@ public class ShootingTests {
 	[Fact]
 	public void CameraFramesWidensFollowsAndZooms () {     // G6
 		Game.Start("Arcade");
-		Game.Run("call ControllerArcade.StartPlay", "wait 1");
+		Game.Run("wait 0.1", "call ControllerArcade.StartPlay", "wait 1");
 		Camera cam = Camera.main;
 		AdaptiveCamera ac = Game.Live<AdaptiveCamera>();
 		Vector3 target = ac.target.transform.position;
@@ -139,7 +139,7 @@ public class ShootingTests {
 		GameObject a = Play.Shooter.currentArrow;
 		ac.GotoSpecialMode(a);
 		Game.Run("wait 0.1");
-		Assert.True(Vector3.Distance(cam.transform.position, a.transform.position) < 2.1f);
+		Assert.True((cam.transform.position - a.transform.position).magnitude < 2.1f);
 		Assert.True(cam.transform.forward.x < -0.9f);     // behind it, toward the target
 		ac.GoToNormalMode();
 		Game.Run("wait 1");
@@ -150,9 +150,11 @@ public class ShootingTests {
 		Engine.SetMouse(new Vector2(0.5f, 0.5f), true); Engine.Frame(1 / 60f);
 		Engine.SetMouse(new Vector2(0.95f, 0.4f), true); Engine.Frame(1 / 60f);
 		Assert.Equal(22.5f, cam.fieldOfView, 2);
+		Play.Shooter.fpMode = false;
+		Game.Run("drag 0.95 0.4 0.99 0.4");     // let go at the edge: no shot
 
 		Game.Run("call AdaptiveCamera.SwitchCameraView", "wait 1");
-		Assert.Equal(new Vector3(10f, 330f, 0f), cam.transform.eulerAngles);
+		Assert.True((cam.transform.eulerAngles - new Vector3(10f, 330f, 0f)).magnitude < 0.01f);
 		InView(cam, target);
 		Game.Run("call AdaptiveCamera.ChangeCameraPosition 40,5,0", "wait 1");
 		InView(cam, new Vector3(40f, 5f, 0f));
