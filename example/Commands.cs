@@ -29,7 +29,6 @@ public static class Commands {
 			case "call": Call(w[1], w.Skip(2).ToArray()); break;
 			case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;
 			case "print": Engine.Log(w[1] + " = " + Show(Get(w[1]))); break;
-			case "load": Load(w[1]); break;
 			case "quit": Engine.Quit(); break;
 			default: Error("unknown command: " + line.Trim()); break;
 			}

@@ -46,7 +46,9 @@ public class ServicesTests {
 		Assert.StartsWith("Try our puzzle game", promo.promoText.text);
 		Assert.True(promo.bannerContainer.activeSelf && promo.invPanel.activeSelf);
 		Assert.Equal(64, promo.bannerImage.sprite.texture.width);   // banner.png is 64×32
-		Game.Run("call LorleviaPromo.CloseBanner", "load Menu", "wait 1");
+		Game.Run("call LorleviaPromo.CloseBanner");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+		Game.Run("wait 1");
 		Assert.Null(Game.Live<LorleviaPromo>());
 
 		Relaunch();
