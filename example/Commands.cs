@@ -80,7 +80,7 @@ public static class Commands {
 		return o == null ? null : o;
 	}
 
-	static MemberInfo Member(Type t, string name) {
+	internal static MemberInfo Member(Type t, string name) {
 		for (; t != null; t = t.BaseType) {
 			MemberInfo m = (MemberInfo)t.GetField(name, All | BindingFlags.DeclaredOnly) ?? t.GetProperty(name, All | BindingFlags.DeclaredOnly);
 			if (m != null) return m;
@@ -91,8 +91,8 @@ public static class Commands {
 		return m is FieldInfo f ? f.IsStatic : ((PropertyInfo)m).GetAccessors(true)[0].IsStatic;
 	}
 	static Type MType(MemberInfo m) { return m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType; }
-	static object GetM(MemberInfo m, object o) { return m is FieldInfo f ? f.GetValue(o) : ((PropertyInfo)m).GetValue(o); }
-	static void SetM(MemberInfo m, object o, object v) {
+	internal static object GetM(MemberInfo m, object o) { return m is FieldInfo f ? f.GetValue(o) : ((PropertyInfo)m).GetValue(o); }
+	internal static void SetM(MemberInfo m, object o, object v) {
 		if (m is FieldInfo f) f.SetValue(o, v); else ((PropertyInfo)m).SetValue(o, v);
 	}
 

@@ -44,25 +44,14 @@ public static class Scenes {
 
 	// sets a field or property, public or not, declared on the type or a base
 	public static T Set<T>(T obj, string name, object value) {
-		const BindingFlags fl = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
-		for (Type t = obj.GetType(); t != null; t = t.BaseType) {
-			FieldInfo f = t.GetField(name, fl);
-			if (f != null) { f.SetValue(obj, value); return obj; }
-			PropertyInfo p = t.GetProperty(name, fl);
-			if (p != null && p.CanWrite) { p.SetValue(obj, value); return obj; }
-		}
-		throw new Exception("no field " + name + " in " + obj.GetType().Name);
+		Commands.SetM(Field(obj, name), obj, value);
+		return obj;
 	}
 
-	public static object Get(object obj, string name) {
-		const BindingFlags fl = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
-		for (Type t = obj.GetType(); t != null; t = t.BaseType) {
-			FieldInfo f = t.GetField(name, fl);
-			if (f != null) return f.GetValue(obj);
-			PropertyInfo p = t.GetProperty(name, fl);
-			if (p != null) return p.GetValue(obj);
-		}
-		throw new Exception("no field " + name + " in " + obj.GetType().Name);
+	public static object Get(object obj, string name) { return Commands.GetM(Field(obj, name), obj); }
+
+	static MemberInfo Field(object obj, string name) {
+		return Commands.Member(obj.GetType(), name) ?? throw new Exception("no field " + name + " in " + obj.GetType().Name);
 	}
 
 	// turns a built hierarchy into a prefab: out of the scene, copied by Instantiate
