@@ -25,6 +25,7 @@ public class TimeAttackTests {
 		Game.Run("wait 0.5");
 		Assert.True(c.lastArrow);
 		Assert.Equal(4.9f, c.ClockSound.pitch, 3);
+		Assert.True(c.ClockSound.isPlaying);     // the clock ticks on, seconds after Play
 		GameObject last = Play.Shooter.currentArrow;
 		Game.Run(Play.Bullseye, "wait 0.6");
 		Assert.True(Time.timeScale < 0.5f);     // the last arrow in slow motion

@@ -37,6 +37,7 @@ public static class GameScenes {
 		var p = new Parts();
 		var clock = p.controller.AddComponent<AudioSource>();
 		clock.clip = Clip("clock_ticking", 2f);
+		clock.loop = true;
 		Add<ControllerTimeAttack>(p.controller, p.Shared().Concat(new (string, object)[] {
 			("scoreTxt", Tmp("ScoreText", p.hud, "0")), ("bestScoreTxt", Tmp("BestScore", p.hud, "0")), ("pop_t_comboScore", Tmp("PopComboScore", p.hud)),
 			("GOScore", Tmp("GOScore", p.complete, "0")), ("timeProgress", Img("TimeBar", p.hud)), ("ClockSound", clock), ("gameSpeed", 1f),

@@ -8,9 +8,10 @@ namespace UnityEngine {
 			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
 	}
 
-	// playing time is unscaled and runs pitch times faster; one-shots count as playing too
+	// playing time is unscaled and runs pitch times faster; one-shots count as playing too; a looping source plays until Stop
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
+		public bool loop;
 		float vol = 1;
 		public float pitch = 1;
 		[NonSerialized] double playEnd = double.NegativeInfinity, shotEnd = double.NegativeInfinity;
@@ -21,7 +22,7 @@ namespace UnityEngine {
 		double End(AudioClip c) => Time.ut + (pitch == 0 ? double.PositiveInfinity : c.length / Math.Abs(pitch));
 		public void Play() {
 			if (clip == null) return;
-			playEnd = End(clip);
+			playEnd = loop ? double.PositiveInfinity : End(clip);
 		}
 		public void Stop() { playEnd = shotEnd = double.NegativeInfinity; }
 		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1);
