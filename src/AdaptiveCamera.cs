@@ -12,7 +12,7 @@ public class AdaptiveCamera : MonoBehaviour {
 	public bool specialMode;
 
 	public float normalFieldOfView = 45f;
-	public float margin = 2f;
+	public float margin = 4f;	// room beside the framed points, for the drawn arrow too: its nock goes up to 2.75 back
 	public float moveTime = 0.75f;
 	public Vector3 sideView = Vector3.zero;
 	public Vector3 angledView = new Vector3(10f, -30f, 0f);

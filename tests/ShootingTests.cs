@@ -128,8 +128,16 @@ public class ShootingTests {
 		Camera cam = Camera.main;
 		AdaptiveCamera ac = Game.Live<AdaptiveCamera>();
 		Vector3 target = ac.target.transform.position;
+		void DrawnFully () {     // held at full draw; let go at the edge, so no shot
+			Engine.SetMouse(new Vector2(0.5f, 0.5f), true); Engine.Frame(1 / 60f);
+			Engine.SetMouse(new Vector2(0.99f, 0.45f), true); Engine.Frame(1 / 60f);
+			InView(cam, Play.Shooter.currentArrow.transform.position);
+			InView(cam, Play.Shooter.bowStringMiddle.transform.position);     // the nock
+			Engine.SetMouse(new Vector2(0.99f, 0.45f), false); Engine.Frame(1 / 60f);
+		}
 		InView(cam, Play.Shooter.currentArrow.transform.position);
 		InView(cam, target);
+		DrawnFully();
 		Game.Run(Play.Bullseye);
 		Assert.True(Sample(() => cam.fieldOfView, 0.5f).hi > 48f);     // wider for the flight
 		Game.Run("wait 1.5");
@@ -156,6 +164,7 @@ public class ShootingTests {
 		Game.Run("call AdaptiveCamera.SwitchCameraView", "wait 1");
 		Assert.True((cam.transform.eulerAngles - new Vector3(10f, 330f, 0f)).magnitude < 0.01f);
 		InView(cam, target);
+		DrawnFully();
 		Game.Run("call AdaptiveCamera.ChangeCameraPosition 40,5,0", "wait 1");
 		InView(cam, new Vector3(40f, 5f, 0f));
 		InView(cam, target);
