@@ -823,6 +823,7 @@ public class Network : MonoBehaviour
         winnerTxt.transform.DOKill();
         // A draw is decided by equal scores and marked 80 units above the score. Otherwise the
         // text goes above the winner's avatar.
+        winnerTxt.text = "Winner!";
         if (p1_score == p2_score)
         {
             winnerTxt.text = "Draw!";

@@ -152,17 +152,25 @@ public class MultiplayerTests {
 	[InlineData(5, 0, "Play again!")]
 	[InlineData(7, 2, "I want revenge!")]
 	public void TenRoundsEndWithTheWinnerOrADraw (int p2Score, int winner, string button) {
-		Match();
-		for (int r = 0; r < 10; r++) {
-			Assert.Equal(r, Cm.currentRound);
-			Assert.Equal(1, Cm.activePlayerID);
-			Assert.Equal(20f + 1.5f * r, Cm.p1_bow.transform.position.x, 3);
-			Cm.p1_shooter.currentArrow.GetComponent<Arrow>().SetHited(5);	// what the 5 ring's trigger does
-			Game.Run("wait 1.8");
-			Assert.Equal(2, Cm.activePlayerID);
-			Game.Run("call GooglePlayRTM.Receive targetScore;" + p2Score + ";", "wait 1.8");
+		void Rounds (int score) {
+			for (int r = 0; r < 10; r++) {
+				Assert.Equal(r, Cm.currentRound);
+				Assert.Equal(1, Cm.activePlayerID);
+				Assert.Equal(20f + 1.5f * r, Cm.p1_bow.transform.position.x, 3);
+				Cm.p1_shooter.currentArrow.GetComponent<Arrow>().SetHited(5);	// what the 5 ring's trigger does
+				Game.Run("wait 1.8");
+				Assert.Equal(2, Cm.activePlayerID);
+				Game.Run("call GooglePlayRTM.Receive targetScore;" + score + ";", "wait 1.8");
+			}
+			Game.Run("wait 1");
 		}
-		Game.Run("wait 1");
+		Match();
+		if (winner != 0) {	// a draw first, then the rematch in the same launch
+			Rounds(5);
+			Assert.Equal("Draw!", Net.winnerTxt.text);
+			Game.Run("call Network.startButtonAction", "wait 0.1", "call GooglePlayRTM.Receive ready2play", "wait 3");
+		}
+		Rounds(p2Score);
 		Assert.Equal("5", Cell(Cm.p1_stats, 9));
 		Assert.Equal(p2Score.ToString(), Cell(Cm.p2_stats, 9));
 		Assert.Equal(winner, Cm.winnerPlayerID);
