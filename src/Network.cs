@@ -95,6 +95,8 @@ public class Network : MonoBehaviour
         player_2_status.text = string.Empty;
         // Clearing enemy_found lets the next ACTIVE room update fill in the opponent again.
         gameRunning = enemy_found = hoster = p1_ready2play = p2_ready2play = false;
+        // A match start still waiting out its delay is dropped with the room.
+        StopAllCoroutines();
 
 
         cm.startPanel.SetActive(true);
@@ -781,6 +783,9 @@ public class Network : MonoBehaviour
 
     IEnumerator StartRTMMatch()
     {
+        // The opponent's ready is used up here, so a delivery report that lands during the delay
+        // below does not start the match a second time.
+        p2_ready2play = false;
         // The third argument is 1 on the hoster and 2 on the other client.
         cm.PreparePlayers(GooglePlayManager.Instance.player.name, player_2.DisplayName, hoster ? 1 : 2);    
         yield return new WaitForSeconds(1.5f);

@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,7 +22,7 @@ public class MultiplayerTests {
 		Lobby();
 		if (invited) Game.Run("call GooglePlayInvitationManager.Invite Friend", "call Network.InviteAnswerAccept", "wait 0.1");
 		else Game.Run("call Network.startButtonAction", "wait 0.1", "call GooglePlayRTM.OpponentJoins Rival");
-		// our ready is delivered before theirs arrives (theirs in between starts the match twice)
+		// our ready is delivered before theirs arrives
 		Game.Run("call Network.startButtonAction", "wait 0.1", "call GooglePlayRTM.Receive ready2play", "wait 3");
 	}
 
@@ -70,12 +71,13 @@ public class MultiplayerTests {
 
 		Cm.winnerPlayerID = 1;
 		Net.Complete(12, 5);	// as the match's end calls it
-		Game.Run("call Network.startButtonAction", "wait 0.1", "call GooglePlayRTM.Receive ready2play");
+		Game.Run("call Network.startButtonAction", "call GooglePlayRTM.Receive ready2play");     // theirs before our delivery report
 		Assert.Equal("I want play again!", Net.player_1_status.text);
 		Assert.Equal("I want revenge!", Net.player_2_status.text);
 		Game.Run("wait 2");
 		Assert.True(Cm.switched);
 		Assert.Equal(0, Cm.p1_score);
+		Assert.Equal(2, Game.Lines.Count(l => l.EndsWith("started match!")));     // once for each match
 	}
 
 	[Fact]

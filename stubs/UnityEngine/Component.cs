@@ -36,6 +36,7 @@ namespace UnityEngine {
 			}
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
 		}
+		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 	}
