@@ -126,7 +126,7 @@ public class GameController : MonoBehaviour {
 
 	void OnApplicationFocus(bool focusStatus) {
 		// This refreshes the leaderboard when focus returns while the complete screen is showing.
-		if(focusStatus && gameState == State.Complete) {
+		if(focusStatus && gameState == State.Complete && GPController.instance != null) {
 			GPController.instance.LoadLBData();
 		}
 	}

@@ -111,8 +111,9 @@ public class LorleviaPromo : MonoBehaviour
         {
             WWW www = new WWW(imageURL);
             yield return www;
+            if (!string.IsNullOrEmpty(www.error)) break;
             www.LoadImageIntoTexture(newTex);
-            // The panels appear only once the image request has finished.
+            // The panels appear only once the image request has finished without an error.
             invPanel.SetActive(true);
             bannerContainer.SetActive(true);
             break;
