@@ -12,6 +12,7 @@ public class Arrow : MonoBehaviour
 		this.target = GameObject.Find("target");
 		this.audioSource = base.GetComponent<AudioSource>();
 		this.thisRigidbody = base.GetComponent<Rigidbody>();
+		this.col = this.standardMaterial.color;
 	}
 
 	private void Update()

@@ -337,15 +337,12 @@ public class ControllerArcade : MonoBehaviour
 		pop_t_arrow.gameObject.transform.DOScale(Vector3.zero, 0.75f).SetEase(Ease.InBack).SetDelay(1f);
 		#endregion
 
-		// This ends the aim bonus without SetBonusState, so the aim icon and lamps are not reset
-		// here, unlike on the hit path.
 		if (bonusAimActive)
 		{
 			bonusAimThrows++;
 			if (bonusAimThrows == bonusAimLife)
 			{
-				bonusAimThrows = comboHits_bonusAim = 0;
-				bonusAimActive = false;
+				SetBonusState("aimBonus", false);
 			}
 		}
 		if (bonusTargetActive)
@@ -697,8 +694,9 @@ public class ControllerArcade : MonoBehaviour
 	Vector3 GetRandomPosInCollider()
 	{
 		Vector3 _origin = spawnCollider.gameObject.transform.position;
-		// Only x and y are randomized, around the object position rather than bounds.center, so
-		// the collider center offset set above is not applied here. z stays at the origin.
+		_origin.x = spawnCollider.bounds.center.x;
+		// Only x and y are randomized, around the object position with the center's x shift set
+		// above. z stays at the object's depth.
 		Vector3 randomPoint = _origin + new Vector3(Random.Range(-spawnCollider.bounds.size.x / 2, spawnCollider.bounds.size.x / 2), Random.Range(-spawnCollider.bounds.size.y / 2, spawnCollider.bounds.size.y / 2), 0);
 		return randomPoint;
 	}

@@ -285,10 +285,7 @@ public class ControllerDistance : MonoBehaviour
             bonusAimThrows++;
             if (bonusAimThrows == bonusAimLife)
             {
-                // This switches the aim bonus off by resetting fields directly instead of through
-                // SetBonusState, so the bonus image and lamp scaling are not touched here.
-                bonusAimThrows = comboHits_bonusAim = 0;
-                bonusAimActive = false;
+                SetBonusState("aimBonus", false);
             }
         }
 
@@ -460,8 +457,9 @@ public class ControllerDistance : MonoBehaviour
             {
                 bonusTargetActive = true;
                 bonusTargetImg.gameObject.SetActive(true);
-                // These looping tweens keep running; they are hidden with the image when the bonus
-                // ends, not killed.
+                // DOKill(true) finishes the old loops, which run on hidden after the bonus ends, so a
+                // new activation does not stack them.
+                bonusTargetImg.transform.DOKill(true);
                 bonusTargetImg.transform.DORotate(new Vector3(0, 0, -180), 1f, RotateMode.Fast).SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear);
                 bonusTargetImg.transform.DOScale(new Vector3(.85f, .85f, 1f), .75f).SetLoops(-1, LoopType.Yoyo);
 
@@ -499,6 +497,7 @@ public class ControllerDistance : MonoBehaviour
             {
                 bonusAimActive = true;
                 bonusAimImg.gameObject.SetActive(true);
+                bonusAimImg.transform.DOKill(true);
                 bonusAimImg.transform.DORotate(new Vector3(0, 0, -180), 1f, RotateMode.Fast).SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear);
                 bonusAimImg.transform.DOScale(new Vector3(.85f, .85f, 1f), .75f).SetLoops(-1, LoopType.Yoyo);
 

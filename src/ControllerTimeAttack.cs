@@ -269,8 +269,7 @@ public class ControllerTimeAttack : MonoBehaviour {
 		if(bonusAimActive) {
 			bonusAimThrows ++;
 			if(bonusAimThrows == bonusAimLife) {
-				bonusAimThrows = comboHits_bonusAim = 0;
-				bonusAimActive = false;
+				SetBonusState("aimBonus", false);
 			}
 		}
 
@@ -370,6 +369,7 @@ public class ControllerTimeAttack : MonoBehaviour {
 			if(on) {
 				bonusTargetActive = true;
 				bonusTargetImg.gameObject.SetActive(true);
+				bonusTargetImg.transform.DOKill(true);
 				bonusTargetImg.transform.DORotate(new Vector3(0f, 0f, -180f), 1f).SetLoops(-1, LoopType.Incremental).SetEase(Ease.InOutSine);
 				bonusTargetImg.transform.DOScale(new Vector3(0.85f, 0.85f, 1f), 0.75f).SetLoops(-1, LoopType.Yoyo);
 				pop_t_big_target.transform.DOScale(Vector3.one, 0.75f).SetEase(Ease.OutBounce);
@@ -404,6 +404,7 @@ public class ControllerTimeAttack : MonoBehaviour {
 			if(on) {
 				bonusAimActive = true;
 				bonusAimImg.gameObject.SetActive(true);
+				bonusAimImg.transform.DOKill(true);
 				bonusAimImg.transform.DORotate(new Vector3(0f, 0f, -180f), 1f).SetLoops(-1, LoopType.Incremental).SetEase(Ease.InOutSine);
 				bonusAimImg.transform.DOScale(new Vector3(0.85f, 0.85f, 1f), 0.75f).SetLoops(-1, LoopType.Yoyo);
 				pop_t_aim.transform.DOScale(Vector3.one, 0.75f).SetEase(Ease.OutBounce);
@@ -534,8 +535,9 @@ public class ControllerTimeAttack : MonoBehaviour {
 
 	private Vector3 GetRandomPosInCollider() {
 		Vector3 colCenter = spawnCollider.gameObject.transform.position;
-		// The random spread uses world-space bounds around the object's position, not the
-		// collider's center offset; z is left at the object's depth.
+		colCenter.x = spawnCollider.bounds.center.x;
+		// The random spread uses world-space bounds around the object's position shifted by the
+		// collider center's x offset; z is left at the object's depth.
 		Vector3 randPos = colCenter + new Vector3(Random.Range(-spawnCollider.bounds.size.x / 2, spawnCollider.bounds.size.x / 2), Random.Range(-spawnCollider.bounds.size.y / 2, spawnCollider.bounds.size.y / 2), 0);
 		return randPos;
 	}

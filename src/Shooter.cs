@@ -113,8 +113,7 @@ public class Shooter : MonoBehaviour
         }
         else if (Input.GetMouseButtonUp(0) && isPressed)
         {
-            // Update never resets isPressed on a normal shot. Shoot resets it, and the else branch
-            // relies on the cancel path in LateUpdate having done so.
+            // Shoot resets isPressed on a shot; a release while the arrow flies resets it here.
             if (!isArrowShooted && !outOfscreen)
             {
                 Shoot();
@@ -122,6 +121,7 @@ public class Shooter : MonoBehaviour
             }
             else
             {
+                isPressed = false;
                 ClearDots();
             }
         }
@@ -325,6 +325,7 @@ public class Shooter : MonoBehaviour
                 Arrows[i].SetActive(true);
                 
                 Arrows[i].GetComponent<Rigidbody>().isKinematic = true;
+                Arrows[i].GetComponent<Arrow>().arrowLifeTime = lifeTime;
                 currentArrow = Arrows[i];
                 arrowRigidbody = currentArrow.GetComponent<Rigidbody>();
 
@@ -337,7 +338,7 @@ public class Shooter : MonoBehaviour
                 return;
             }
         }
-        // lifeTime is only applied on this growth path, because reused arrows return early above.
+        // The recursive call in AddPoolArrow spawns with the default lifeTime, so it is set again here.
         AddPoolArrow(newPos);
         currentArrow.GetComponent<Arrow>().arrowLifeTime = lifeTime;
     }

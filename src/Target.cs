@@ -17,8 +17,10 @@ public class Target : MonoBehaviour
         // gives the 0.5 s floor.
         a_time = Mathf.Clamp(1f - (targetSpeed - 1f) / 10f, 0.5f, 1f);
 
-        // Stops the looping sequence of modes 4 and 5 before the reset below.
+        // Stops the looping sequence of modes 4 and 5 and the endless tweens of modes 2, 3 and 5
+        // before the reset below.
         sequence.Kill();
+        DOTween.Kill(transform);
 
         // Chained assignment: zeroes both the local position and the world rotation.
         transform.localPosition = transform.eulerAngles = Vector3.zero;
@@ -189,7 +191,9 @@ public class Target : MonoBehaviour
     public void UpdateTargetPosition(Vector3 newPos) 
     {
         DOTween.Kill(transform);
-        // Kills the tweens first so a running tween cannot overwrite the new position.
+        sequence.Kill();
+        // Kills the tweens and the time mode's sequence first so neither can overwrite the new
+        // position.
         transform.position = newPos;
     }
 

@@ -19,6 +19,21 @@ public class GameFlowTests {
 	}
 
 	[Fact]
+	public void TheAimBonusEndsOnItsLastThrowAlsoWhenItMisses () {
+		foreach (var (mode, controller) in new[] { ("Arcade", "ControllerArcade"), ("Time", "ControllerTimeAttack"), ("Distance", "ControllerDistance") }) {
+			Game.Start(mode);
+			Game.Run("wait 0.1", "call " + controller + ".StartPlay", "wait 0.5");
+			Play.Rings(10, 10, 10, 10, 10);     // five hits in a row: the aim bonus, for three throws
+			GameObject icon = ((UnityEngine.UI.Image)Commands.Get(controller + ".bonusAimImg")).gameObject;
+			Assert.True(icon.activeSelf);
+			Play.Rings(0, 0, 0);
+			Game.Run("wait 1");
+			Assert.False(icon.activeSelf);
+			Assert.Equal(Vector3.one, ((UnityEngine.UI.Image[])Commands.Get(controller + ".aimLamps"))[0].transform.localScale);
+		}
+	}
+
+	[Fact]
 	public void StartPanelPlayPauseRestartAndComplete () {     // G1
 		Game.Start("Arcade");
 		Game.Run("wait 0.1", "key Escape");

@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +53,10 @@ public class ShootingTests {
 		Assert.Equal(a.transform.GetChild(0).GetChild(2).position, sh.bowString.GetPosition(1));
 		Assert.True(sh.CrossHair.activeSelf);
 		Engine.SetMouse(new Vector2(0.95f, 0.398f), false);
-		Game.Run("wait 1.5");
+		Game.Run("wait 0.1");
+		Hold(0.3f, 0.3f); Engine.SetMouse(new Vector2(0.3f, 0.3f), false);     // a tap while it flies
+		Game.Run("wait 1.4");
+		Assert.False(sh.isPressed);     // the next arrow waits for a press of its own
 		Assert.Equal("TargetBlock", a.transform.parent.name);     // stuck in the target, scored by its ring
 		Assert.Equal(10, Scenes.Get(arcade, "score"));
 
@@ -72,6 +76,7 @@ public class ShootingTests {
 		Game.Run(Play.Pole, "wait 1");
 		Assert.Equal(12 - 2, Scenes.Get(arcade, "currentArrowsCount"));     // the pole, the first arrow again from the pool
 		Assert.Equal("TargetBlock", a.transform.parent.name);
+		Assert.Equal(Color.white, a.GetComponent<Renderer>().material.color);     // its own colour again, as the material has it
 		Game.Run(Play.Ground, "wait 2");
 		Assert.Equal(12 - 3, Scenes.Get(arcade, "currentArrowsCount"));     // rests on the ground
 		Assert.InRange(b.transform.position.y, 0f, 0.6f);
@@ -107,6 +112,9 @@ public class ShootingTests {
 			Assert.Equal(m.lo, lo, 0.25);
 			Assert.Equal(m.hi, hi, 0.25);
 		}
+		t.StartArcadeMode(1);     // the earlier targets' paused endless moves go with them
+		Game.Run("wait 1.1");
+		Assert.False(DOTween.IsTweening(b));
 		t.PauseMode();
 		Vector3 at = b.localPosition;
 		Game.Run("wait 0.5");
