@@ -299,9 +299,9 @@ public class GPController : MonoBehaviour {
 			return;
 		}
 
-		// Emptiness is checked on the all-time global list whatever span and collection are shown.
-		// When it returns here the spinner stays up and the table stays hidden.
-		List<GPScore> scores = loadedLeaderBoard.GetScoresList(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
+		// Emptiness is checked on the list of the span and collection shown. When it returns here
+		// the spinner stays up and the table stays hidden.
+		List<GPScore> scores = loadedLeaderBoard.GetScoresList(displayTime, displayCollection);
 		if(scores.Count == 0) {
 			Debug.Log("No scores in List");
 			return;
