@@ -265,16 +265,15 @@ public class Shooter : MonoBehaviour
         // power 45 gives 2.25, the distance used by the stop check below.
         power = power / 20;
 
-        float cat, hyp = power, agg = angle;
-        cat = Mathf.Cos(agg * Mathf.Deg2Rad) * hyp;
-        float cat1, hyp1 = power, agg1 = agg;
+        float horizontalLeg = Mathf.Cos(angle * Mathf.Deg2Rad) * power;
+        float verticalLeg;
         // Uses Pythagoras to get the vertical leg from the hypotenuse and cosine. The sign of the
         // angle restores the direction the square root drops.
-        cat1 = hyp1 * hyp1 - cat * cat;
+        verticalLeg = power * power - horizontalLeg * horizontalLeg;
 
-        cat1 = Mathf.Sqrt(cat1);
+        verticalLeg = Mathf.Sqrt(verticalLeg);
 
-        currentArrow.transform.position = startPos - new Vector3(cat, cat1 * Mathf.Sign(agg), 0);
+        currentArrow.transform.position = startPos - new Vector3(horizontalLeg, verticalLeg * Mathf.Sign(angle), 0);
         currentArrow.transform.eulerAngles = new Vector3(180f + angle, -90, 0);
 
         
@@ -413,7 +412,7 @@ public class Shooter : MonoBehaviour
     {
         if (RTM) return;
 
-        float mimus_f = Mathf.Sqrt(forceVector.x * forceVector.x + forceVector.y * forceVector.y);
+        float forceMagnitude = Mathf.Sqrt(forceVector.x * forceVector.x + forceVector.y * forceVector.y);
         float angle = Mathf.Rad2Deg * Mathf.Atan2(forceVector.y, forceVector.x);
 
         float t = 0;
@@ -426,11 +425,11 @@ public class Shooter : MonoBehaviour
             {
                 if (i > 1)
                 {
-                    float cathetusCool = mimus_f * t * Mathf.Cos(angle * Mathf.Deg2Rad);
+                    float offsetX = forceMagnitude * t * Mathf.Cos(angle * Mathf.Deg2Rad);
                     // The preview uses 2D gravity for position but 3D gravity for the dot angle
                     // below. The two only agree if both gravities have the same magnitude.
-                    float cathetusSad = mimus_f * t * Mathf.Sin(angle * Mathf.Deg2Rad) - Physics2D.gravity.magnitude * t * t / 2.0f;
-                    Vector3 pos = new Vector3(startPos.x + cathetusCool, startPos.y + cathetusSad, 0);
+                    float offsetY = forceMagnitude * t * Mathf.Sin(angle * Mathf.Deg2Rad) - Physics2D.gravity.magnitude * t * t / 2.0f;
+                    Vector3 pos = new Vector3(startPos.x + offsetX, startPos.y + offsetY, 0);
 
                     trajectoryPoints[i].transform.position = pos;
 
@@ -450,10 +449,10 @@ public class Shooter : MonoBehaviour
             // The crosshair is placed at the point in time currentDistance/20 along the same
             // parabola. Example: a distance of 10 samples t = 0.5 s.
             t = (currentDistance / 20);
-            float cathetusCool = mimus_f * t * Mathf.Cos(angle * Mathf.Deg2Rad);
-            float cathetusSad = mimus_f * t * Mathf.Sin(angle * Mathf.Deg2Rad) - Physics2D.gravity.magnitude * t * t / 2.0f;
+            float offsetX = forceMagnitude * t * Mathf.Cos(angle * Mathf.Deg2Rad);
+            float offsetY = forceMagnitude * t * Mathf.Sin(angle * Mathf.Deg2Rad) - Physics2D.gravity.magnitude * t * t / 2.0f;
 
-            CrossHair.transform.position = new Vector3(startPos.x + cathetusCool, startPos.y + cathetusSad, 0);
+            CrossHair.transform.position = new Vector3(startPos.x + offsetX, startPos.y + offsetY, 0);
             CrossHair.transform.localScale = new Vector3(
                 Mathf.Lerp(0, currentDistance / 3, normalizedPower), 
                 Mathf.Lerp(0, currentDistance / 3, normalizedPower), 1);
