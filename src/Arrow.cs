@@ -146,10 +146,10 @@ public class Arrow : MonoBehaviour
 	{
 		// Speed is clamped to 20 to 45, so pitch runs 1.137 to 1.308 and volume scale 2.5 to
 		// 5.625.
-		float num = Mathf.Clamp(this.thisRigidbody.velocity.magnitude, 20f, 45f);
+		float speed = Mathf.Clamp(this.thisRigidbody.velocity.magnitude, 20f, 45f);
 		this.audioSource.volume = IO.data.sound_volume;
-		this.audioSource.pitch = 1f + num / 146f;
-		this.audioSource.PlayOneShot(clip, num / 8f);
+		this.audioSource.pitch = 1f + speed / 146f;
+		this.audioSource.PlayOneShot(clip, speed / 8f);
 	}
 
 	public Material standardMaterial;

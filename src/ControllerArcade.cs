@@ -438,10 +438,10 @@ public class ControllerArcade : MonoBehaviour
 			}
 			id++;
 		}
-		int id2 = 1;
+		id = 1;
 		foreach (Image lamp in aimLamps)
 		{
-			if (comboHits_bonusAim >= id2)
+			if (comboHits_bonusAim >= id)
 			{
 				lamp.color = Color.green;
 			}
@@ -449,7 +449,7 @@ public class ControllerArcade : MonoBehaviour
 			{
 				lamp.color = lampDefColor;
 			}
-			id2++;
+			id++;
 		}
 		// Only the newest lit lamp gets a punch. The index is count-1, so the counters must not
 		// exceed the lamp array length.

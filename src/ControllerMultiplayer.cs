@@ -250,12 +250,12 @@ public class ControllerMultiplayer : MonoBehaviour
         pop_t_targetScore.gameObject.transform.DOScale(Vector3.one, .75f).SetEase(Ease.OutBack);
         pop_t_targetScore.gameObject.transform.DOLocalRotate(Vector3.zero, .75f).SetEase(Ease.OutBack);
 
-        Vector3 p1_statsPos = player_id == 1 ?
+        Vector3 statsPos = player_id == 1 ?
             p1_stats[currentRound].GetComponent<RectTransform>().position :
             p2_stats[currentRound].GetComponent<RectTransform>().position;
 
 
-        pop_t_targetScore.gameObject.GetComponent<RectTransform>().DOMove(p1_statsPos, .8f).SetDelay(.75f);
+        pop_t_targetScore.gameObject.GetComponent<RectTransform>().DOMove(statsPos, .8f).SetDelay(.75f);
         pop_t_targetScore.gameObject.transform.DOScale(Vector3.zero, .75f).SetEase(Ease.InBack).SetDelay(1f);
 
 

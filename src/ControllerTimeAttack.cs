@@ -332,24 +332,24 @@ public class ControllerTimeAttack : MonoBehaviour {
 	}
 
 	private void UpdateLamps() {
-		int a = 1;
+		int id = 1;
 		foreach(Image lamp in targetLamps) {
-			if(comboHits_bonusTarget >= a) {
+			if(comboHits_bonusTarget >= id) {
 				lamp.color = Color.green;
 			} else {
 				lamp.color = lampDefColor;
 			}
-			a++;
+			id++;
 		}
 
-		int c = 1;
+		id = 1;
 		foreach(Image lamp in aimLamps) {
-			if(comboHits_bonusAim >= c) {
+			if(comboHits_bonusAim >= id) {
 				lamp.color = Color.green;
 			} else {
 				lamp.color = lampDefColor;
 			}
-			c++;
+			id++;
 		}
 		// Punches the lamp that was just lit; skipped while the bonus is active, when the lamps
 		// are shrunk away.

@@ -319,36 +319,35 @@ public class GPController : MonoBehaviour {
 				b.Disable();
 			}
 			GPScore bestScore = loadedLeaderBoard.GetCurrentPlayerScore(displayTime, displayCollection);
-			int rankID1;
+			int rankID;	//Для минимизации рероллов при обновлении 
 			if(bestScore == null) {
-				rankID1 = 1;
+				rankID = 1;
 			} else {
 				playerRank.text = bestScore.Rank.ToString();
 				// The list starts two ranks above the player, so the player lands on the third row
 				// when possible. Rank 7 starts at 5 and rank 2 starts at 1. The loop then moves on
 				// to the first rank that has a loaded entry.
-				rankID1 = Mathf.Clamp (bestScore.Rank - 2, 1, bestScore.Rank);
-				while (loadedLeaderBoard.GetScore(rankID1, displayTime, displayCollection) == null) {
-					rankID1 ++;
+				rankID = Mathf.Clamp (bestScore.Rank - 2, 1, bestScore.Rank);
+				while (loadedLeaderBoard.GetScore(rankID, displayTime, displayCollection) == null) {
+					rankID ++;
 				}
 			}
-			int rankID = rankID1;	//Для минимизации рероллов при обновлении 
 
 			foreach(LBRow b in rows) {
 				// rankID grows on every row even when no score is found, so rows always show
 				// consecutive ranks. A row with no score keeps the state set by Disable.
-				GPScore score2 = loadedLeaderBoard.GetScore(rankID, displayTime, displayCollection);
+				GPScore score = loadedLeaderBoard.GetScore(rankID, displayTime, displayCollection);
 
-				if(score2 != null) {
-					if(GooglePlayManager.Instance.player.playerId == score2.PlayerId) {
+				if(score != null) {
+					if(GooglePlayManager.Instance.player.playerId == score.PlayerId) {
 						b.nick.color = b.score.color = b.rank.color = Color.yellow;
 					} else {
 						b.nick.color = b.score.color = b.rank.color = Color.white;
 					}
 						
 					b.rank.text = "#" + rankID.ToString();
-					b.score.text = score2.LongScore.ToString();
-					GooglePlayerTemplate p = GooglePlayManager.Instance.GetPlayerById(score2.PlayerId);
+					b.score.text = score.LongScore.ToString();
+					GooglePlayerTemplate p = GooglePlayManager.Instance.GetPlayerById(score.PlayerId);
 					if(p != null) {
 						b.nick.text = p.name;
 						//avatar

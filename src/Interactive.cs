@@ -38,10 +38,10 @@ public class Interactive : MonoBehaviour
     {
         StartCoroutine(SpawnNewArrow(delayBetweenThrows + Random.Range(-0.75f, 0.75f)));
         sceneCamera.transform.DOMove(camPos_0, 1.2f, false);
-        // Random.Range on ints excludes the upper bound, so num is 1..10 and the slow-motion
+        // Random.Range on ints excludes the upper bound, so roll is 1..10 and the slow-motion
         // branch runs for 7..10, about 40% of throws.
-        int num = Random.Range(1, 11);
-        if (num > 6)
+        int roll = Random.Range(1, 11);
+        if (roll > 6)
         {
             DOTween.To(() => Time.timeScale, delegate (float x)
             {

@@ -201,12 +201,12 @@ public class Network : MonoBehaviour
         // The single & evaluates both sides, but with bools the result equals &&. Format
         // "targetPosition;x;y;z;angleX;".
         if(gameRunning && cm.switched & cm.activePlayerID == 1){
-            string dataString2 = "targetPosition;";
-            dataString2 += cm.targetBlock.transform.position.x.ToString(CultureInfo.InvariantCulture) + ";";
-            dataString2 += cm.targetBlock.transform.position.y.ToString(CultureInfo.InvariantCulture) + ";";
-            dataString2 += cm.targetBlock.transform.position.z.ToString(CultureInfo.InvariantCulture) + ";";
-            dataString2 += cm.targetBlock.transform.localEulerAngles.x.ToString(CultureInfo.InvariantCulture) + ";";
-            SendData(dataString2);
+            string dataString = "targetPosition;";
+            dataString += cm.targetBlock.transform.position.x.ToString(CultureInfo.InvariantCulture) + ";";
+            dataString += cm.targetBlock.transform.position.y.ToString(CultureInfo.InvariantCulture) + ";";
+            dataString += cm.targetBlock.transform.position.z.ToString(CultureInfo.InvariantCulture) + ";";
+            dataString += cm.targetBlock.transform.localEulerAngles.x.ToString(CultureInfo.InvariantCulture) + ";";
+            SendData(dataString);
         }
 
     }
@@ -404,9 +404,9 @@ public class Network : MonoBehaviour
     {
         string log = dataString;
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] b1 = encoding.GetBytes(log);
+        byte[] bytes = encoding.GetBytes(log);
 
-        GooglePlayRTM.Instance.SendDataToAll(b1, GP_RTM_PackageType.NETWORK_TYPE_UNRELIABLE);
+        GooglePlayRTM.Instance.SendDataToAll(bytes, GP_RTM_PackageType.NETWORK_TYPE_UNRELIABLE);
     }
 
 

@@ -138,7 +138,7 @@ public class Service : MonoBehaviour
         GameController.data.gameObject.GetComponent<ControllerArcade>().EnableRewardPLayButton();
     }
 
-    void OnRewarded(string str, int num)
+    void OnRewarded(string rewardType, int rewardAmount)
     {
         IsRewardedAdReady = false;
         GameController.data.gameObject.GetComponent<ControllerArcade>().RewardWatched();
