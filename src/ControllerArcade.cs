@@ -139,7 +139,7 @@ public class ControllerArcade : MonoBehaviour
 		comboHits++;
 		// Super arrow progress grows by score/400 per hit. It triggers at 0.25, so two hits of 10
 		// give 0.05, and 25 points in total are needed.
-		superArrowProgress += (float)targetScore / 400f;
+		superArrowProgress += targetScore / 400f;
 
 		Transform arrowBlock = GameController.data.shooter.currentArrow.transform.GetChild(0).transform.GetChild(0);
 
@@ -542,7 +542,7 @@ public class ControllerArcade : MonoBehaviour
 			case "sectorBonus":
 				for (int i = 0; i <= 4; i++)
 				{
-					sectorSprites[i].transform.DOPunchScale(new Vector3(0.1f, 0.1f, 0), 0.6f, 2, 1).SetDelay(0.25f + (float)i * 0.3f);
+					sectorSprites[i].transform.DOPunchScale(new Vector3(0.1f, 0.1f, 0), 0.6f, 2, 1).SetDelay(0.25f + i * 0.3f);
 				}
 				Invoke("ResetSectors", 1.75f);
 				GPController.instance.UnlockAchievementMagican();
@@ -785,8 +785,7 @@ public class ControllerArcade : MonoBehaviour
 	{
 		// Viewport 0..1 is scaled to canvas size and shifted by the pivot, giving an
 		// anchoredPosition for anchors at the pivot.
-		var temp = Camera.main.WorldToViewportPoint(position);
-		temp = (Vector2)temp;
+		Vector2 temp = Camera.main.WorldToViewportPoint(position);
 		temp.x *= canvasRect.sizeDelta.x;
 		temp.y *= canvasRect.sizeDelta.y;
 

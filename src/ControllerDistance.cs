@@ -239,7 +239,7 @@ public class ControllerDistance : MonoBehaviour
         pop_t_targetScore.color = targetScore > 8 ? colors[0] : (targetScore > 6 ? colors[1] : (targetScore > 4 ? colors[2] : (targetScore > 2 ? colors[3] : colors[4])));
         // targetScore / 10f matches the distance added below: a score of 7 reads "+0.7 M".
         pop_t_targetScore.text = "+" + targetScore / 10f + " M";
-        ((RectTransform)pop_t_targetScore.GetComponent<RectTransform>()).anchoredPosition = Vector3.zero;
+        pop_t_targetScore.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
 
         pop_t_targetScore.gameObject.transform.localRotation = Quaternion.Euler(0, 0, -179);
         pop_t_targetScore.gameObject.transform.DOScale(Vector3.one, .75f).SetEase(Ease.OutSine);
@@ -257,12 +257,12 @@ public class ControllerDistance : MonoBehaviour
         UpdateUIDot();
         // A hit adds targetScore * 10 to distance, so a 9 adds 90 units, shown as +0.9 M in the
         // popup above.
-        ArrowCompleted((targetScore * 10));
+        ArrowCompleted(targetScore * 10);
     }
     void popUpDeltaHeart(int delta)
     {
         pop_deltaHearts.GetComponentInChildren<TextMeshProUGUI>().text = delta > 0 ? "+" : "-";
-        pop_deltaHearts.GetComponentInChildren<TextMeshProUGUI>().text += (Mathf.Abs(delta)).ToString();
+        pop_deltaHearts.GetComponentInChildren<TextMeshProUGUI>().text += Mathf.Abs(delta).ToString();
 
         pop_deltaHearts.transform.localRotation = Quaternion.Euler(0, 0, -179);
         pop_deltaHearts.transform.DOScale(Vector3.one, .75f).SetEase(Ease.OutSine);
@@ -278,7 +278,7 @@ public class ControllerDistance : MonoBehaviour
         Transform arrowCenter = GameController.data.shooter.currentArrow.transform.GetChild(0).transform.GetChild(0);
 
         // A miss clears every streak counter, including progress toward both bonuses.
-        comboHits = comboYellowHits = comboHits_bonusTarget = comboHits_bonusAim = 0; ;
+        comboHits = comboYellowHits = comboHits_bonusTarget = comboHits_bonusAim = 0;
 
         if (bonusAimActive)
         {
@@ -544,11 +544,10 @@ public class ControllerDistance : MonoBehaviour
 
     public void HitNewRecord()
     {
-        VertexGradient gradient;
-        gradient = new VertexGradient();
+        VertexGradient gradient = new VertexGradient();
         gradient.topLeft = gradient.topRight = Color.yellow;
         gradient.bottomLeft = gradient.bottomRight = Color.white;
-        ((TMP_Text)bestDistanceTxt).colorGradient = gradient;
+        bestDistanceTxt.colorGradient = gradient;
         bestDistanceTxt.gameObject.transform.DOPunchScale(new Vector3(.3f, .3f, 0), .5f, 1, 1);
         SoundController.data.playNewRecord();
         hitRecord = true;

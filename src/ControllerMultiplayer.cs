@@ -414,7 +414,7 @@ public class ControllerMultiplayer : MonoBehaviour
 
             p1_shooter.active = false;
             // Player 2 is never driven locally, except when Network.net.editor is set.
-            p2_shooter.active = Network.net.editor ? true : false;
+            p2_shooter.active = Network.net.editor;
            
         }
 

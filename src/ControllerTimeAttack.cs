@@ -465,8 +465,7 @@ public class ControllerTimeAttack : MonoBehaviour {
 	}
 
 	public void HitNewRecord() {
-		VertexGradient vg;
-		vg = new VertexGradient();	
+		VertexGradient vg = new VertexGradient();
 		vg.topLeft = vg.topRight = Color.yellow;
 		vg.bottomLeft = vg.bottomRight = Color.white;
 		bestScoreTxt.colorGradient = vg;

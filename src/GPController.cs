@@ -307,7 +307,6 @@ public class GPController : MonoBehaviour {
 			return;
 		}
 
-		GPScore score = loadedLeaderBoard.GetCurrentPlayerScore(displayTime, displayCollection);
 		// The display is delayed 0.5 s and Invoke finds the method by its name string, so renaming
 		// UpdateScoresDisplay breaks this call with no compile error.
 		Invoke ("UpdateScoresDisplay", 0.5f);

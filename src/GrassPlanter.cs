@@ -18,7 +18,7 @@ public class GrassPlanter : MonoBehaviour
 			grass.transform.eulerAngles = new Vector3(0f, -60f, 0f);
 			SpriteRenderer sprite = grass.AddComponent<SpriteRenderer>();
 			sprite.sprite = Elements[Random.Range(0, Elements.Length)];
-			sprite.flipX = (Random.Range(0, 2) == 1) ? true : false;
+			sprite.flipX = Random.Range(0, 2) == 1;
 		}
 	}
 }

@@ -103,8 +103,7 @@ public class LorleviaPromo : MonoBehaviour
         // The sprite wraps this texture before the download, so loading the image into it updates
         // the banner in place.
         var newTex = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-        var newSprite = new Sprite();
-        newSprite = Sprite.Create( newTex, new Rect(0,0,512,512), new Vector2(0,0), 100.0f);
+        var newSprite = Sprite.Create( newTex, new Rect(0,0,512,512), new Vector2(0,0), 100.0f);
         bannerImage.sprite = newSprite;
         
         while(true)

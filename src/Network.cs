@@ -377,9 +377,8 @@ public class Network : MonoBehaviour
     public void SendReliableMessage(string message)
     {
         // Reliable delivery is used for the ready message, which must arrive exactly once.
-        string dataString = message;
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] bytesToSendLocal = encoding.GetBytes(dataString);
+        byte[] bytesToSendLocal = encoding.GetBytes(message);
         GooglePlayRTM.Instance.SendDataToAll(bytesToSendLocal, GP_RTM_PackageType.NETWORK_TYPE_RELIABLE);
     }
 
@@ -402,9 +401,8 @@ public class Network : MonoBehaviour
     /// </summary>
     public void SendData(string dataString)
     {
-        string log = dataString;
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] bytes = encoding.GetBytes(log);
+        byte[] bytes = encoding.GetBytes(dataString);
 
         GooglePlayRTM.Instance.SendDataToAll(bytes, GP_RTM_PackageType.NETWORK_TYPE_UNRELIABLE);
     }
@@ -464,8 +462,7 @@ public class Network : MonoBehaviour
                 if(data[0] == "power"){
                     if (TryReadFloat(data, 1, out f1) && TryReadFloat(data, 2, out f2))
                     {
-                        Vector3 npp2 = new Vector3(f1, f2, 0f);
-                        cm.p2_shooter.ThrowForce = npp2;
+                        cm.p2_shooter.ThrowForce = new Vector3(f1, f2, 0f);
                     }
                 }
 
@@ -473,8 +470,7 @@ public class Network : MonoBehaviour
                 {
                     if (TryReadFloat(data, 1, out f1) && TryReadFloat(data, 2, out f2))
                     {
-                        Vector3 np = new Vector3(f1, f2, 0f);
-                        cm.p2_shooter.ThrowForce = np;
+                        cm.p2_shooter.ThrowForce = new Vector3(f1, f2, 0f);
                         cm.p2_shooter.Shoot();
                         // Zeroing after the shot keeps the fired power from lingering on the
                         // remote shooter until the next power message.

@@ -34,10 +34,9 @@ public class TakeScreenshot : MonoBehaviour
 
     public string ScreenShotName(int width, int height)
     {
-        string name = System.String.Empty;
         // customPath already ends in "/", so the path contains "//". The timestamp has one-second
         // resolution, so two captures in the same second overwrite each other.
-        name = String.Format("{0}/screen_{1}x{2}_{3}.png", customPath, width, height, System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
+        string name = String.Format("{0}/screen_{1}x{2}_{3}.png", customPath, width, height, System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
         return name;
     }
 }

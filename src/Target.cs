@@ -159,7 +159,7 @@ public class Target : MonoBehaviour
 
     public void StartRTMMode (int id, int speed) 
     {
-        a_time = Mathf.Clamp(1f - ( (float)(speed - 1f) / 10f), 0.5f, 1f);
+        a_time = Mathf.Clamp(1f - (speed - 1f) / 10f, 0.5f, 1f);
 
         DOTween.Kill(transform);
 
