@@ -266,10 +266,9 @@ public class Shooter : MonoBehaviour
         power = power / 20;
 
         float horizontalLeg = Mathf.Cos(angle * Mathf.Deg2Rad) * power;
-        float verticalLeg;
         // Uses Pythagoras to get the vertical leg from the hypotenuse and cosine. The sign of the
         // angle restores the direction the square root drops.
-        verticalLeg = power * power - horizontalLeg * horizontalLeg;
+        float verticalLeg = power * power - horizontalLeg * horizontalLeg;
 
         verticalLeg = Mathf.Sqrt(verticalLeg);
 
